@@ -85,6 +85,28 @@ namespace Wts.MemOp
 			return bt;
 		}
 
+		public static void PutControl( byte [] bt, int nPos, WtsControl ctrl )
+		{
+			PutInt( bt, nPos, ctrl.nID );
+			PutInt( bt, nPos + 4, ctrl.nType );
+			PutInt( bt, nPos + 8, ctrl.nFont );
+			PutInt( bt, nPos + 12, ctrl.nColor );
+			PutStr( bt, nPos + 16, ctrl.sText.ToCharArray() );
+		}
+
+		/// <summary>
+		/// The event packet: the ProtoFld, then a control record for each input field and its value.
+		/// </summary>
+		public byte [] MakeEventPacket( ProtoFld fld, WtsControl [] fields )
+		{
+			fld.nControls = fields.Length;
+			byte [] bt = new byte[ProtoFld.SIZE + fields.Length*WtsControl.SIZE];
+			MemCopy( fld.ToByte(), 0, bt, 0, ProtoFld.SIZE );
+			for ( int i=0; i < fields.Length; i++ )
+				PutControl( bt, ProtoFld.SIZE + i*WtsControl.SIZE, fields[i] );
+			return bt;
+		}
+
 		public byte [] MakeDisconnectPacket( ProtoFld fld )
 		{
 			return fld.ToByte();

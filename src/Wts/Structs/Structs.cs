@@ -2,7 +2,7 @@ using Wts.MemOp;
 
 namespace Wts.Structs
 {
-	public enum MessageTypes { MB_BOOT = 1, MB_LOAD = 2, MB_DISCONNECT = 3, MB_DISPLAY = 4, CLIENTBLOCK_SENDVIAHTTP = 5 }
+	public enum MessageTypes { MB_BOOT = 1, MB_LOAD = 2, MB_DISCONNECT = 3, MB_DISPLAY = 4, CLIENTBLOCK_SENDVIAHTTP = 5, MB_EVENT = 6 }
 
 	public enum WtsResponses { NO_ERROR = 0, INVALID_FILENAME = 1, FILE_OPEN_FAILED = 2, FILE_UNAUTHORIZED_ACCESS = 3, FILE_ARGUMENT_EXCEPTION = 4, FILE_IO_ERROR = 5 }
 
