@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 [Collection( "Site" )]
@@ -22,5 +23,45 @@ public class GoTests
 	public void GoShowsWhyItCouldNotConnect()
 	{
 		Assert.Contains( "Kunde inte ansluta till 'localhost:2000'.", new Phone().Get( "go.aspx" ) );
+	}
+
+	[Fact]
+	public void FileSentBlockLandsInTheSite()
+	{
+		string sFile = Site.m_sRoot + "src/Mobile/\\fil.txt";
+		using ( StandIn standIn = new StandIn() )
+		{
+			Phone phone = new Phone();
+			phone.Get( "Start.aspx" );
+			Assert.Contains( "PutFile 0: " + sFile, phone.Press( "file:fil.txt" ) );
+			Assert.Equal( "Kommando 3:", Site.Get( "fil.txt", Site.PHONE, null ) );
+			Assert.Contains( "PutFile 0: " + sFile, standIn.Output );
+			Assert.Contains( "PutFile 1: <", phone.Press( "file:" ) );
+		}
+		File.Delete( Site.m_sRoot + "src/Mobile/fil.txt" );
+	}
+
+	[Fact]
+	public void ServiceMessageAtBootAndMidSession()
+	{
+		Phone phone = new Phone();
+		using ( new StandIn() )
+			phone.Get( "Start.aspx" );
+		using ( new StandIn( "\"Stängt för underhåll\"" ) )
+		{
+			Assert.Contains( "Servicemeddelande från 'localhost:2000'.<BR>Stängt för underhåll", new Phone().Get( "go.aspx" ) );
+			Assert.Contains( "Servicemeddelande från 'localhost:2001'.<BR>Stängt för underhåll", phone.Press( "x" ) );
+		}
+	}
+
+	[Fact]
+	public void DisplayBlockShowsItsCodes()
+	{
+		using ( new StandIn() )
+		{
+			Phone phone = new Phone();
+			phone.Get( "Start.aspx" );
+			Assert.Contains( "<span>2/3/1</span>", phone.Press( "display" ) );
+		}
 	}
 }
