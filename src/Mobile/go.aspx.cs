@@ -1,9 +1,9 @@
 using System;
 using System.Collections;
-using System.Configuration;
 using System.Drawing;
 using System.IO;
 using System.Web;
+using System.Web.Configuration;
 using System.Web.Mobile;
 using System.Web.UI;
 using System.Web.UI.MobileControls;
@@ -25,7 +25,7 @@ namespace Mobile
 		private Connect Attach()
 		{
 			Connect app = new Connect();
-			app.Attach( Session["INET"].ToString(), (int)Session["TCP"], Int32.Parse( ConfigurationSettings.AppSettings["Port"] ) );
+			app.Attach( Session["INET"].ToString(), (int)Session["TCP"], Int32.Parse( WebConfigurationManager.AppSettings["Port"] ) );
 			return app;
 		}
 
@@ -41,10 +41,10 @@ namespace Mobile
 			Connect app;
 			if ( Session["TCP"] == null )
 			{
-				string sServer = ConfigurationSettings.AppSettings["Server"];
+				string sServer = WebConfigurationManager.AppSettings["Server"];
 				bool bLargeDevice = !((MobileCapabilities)Request.Browser).IsMobileDevice;
 				app = new Connect();
-				int nPort = app.Boot( sServer, Int32.Parse( ConfigurationSettings.AppSettings["Port"] ), bLargeDevice, ConfigurationSettings.AppSettings["Application"] );
+				int nPort = app.Boot( sServer, Int32.Parse( WebConfigurationManager.AppSettings["Port"] ), bLargeDevice, WebConfigurationManager.AppSettings["Application"] );
 				if ( nPort == -1 )
 				{
 					ShowError( app.m_sErrMsg );
@@ -57,7 +57,7 @@ namespace Mobile
 				app = Attach();
 
 			string sArgs = Session["LOGINID"] == null ? "" : String.Format( "{0} {1}", Session["LOGINID"], Session["PASSWD"] );
-			if ( app.LoadForm( ConfigurationSettings.AppSettings["Form"], sArgs, 0 ) )
+			if ( app.LoadForm( WebConfigurationManager.AppSettings["Form"], sArgs, 0 ) )
 				Show( app.m_controls, app.m_fonts, app.m_colors, app.m_dwDlgID );
 			else
 				ShowError( app.m_sErrMsg );
