@@ -16,6 +16,7 @@ namespace Wts.Server
 	class WtsServer
 	{
 		const int HEADER_SIZE = 8;
+		const string KEY = "CRYPT_KEY_PLACEHOLDER";	// as in CSarAka.cs
 		static int m_nPort = 2000;
 		static string m_sMessage;
 
@@ -160,13 +161,13 @@ namespace Wts.Server
 			btHead[0] = (byte)'0';
 			byte [] bt = new byte[Int32.Parse( CvtAnsiToString.Cvt( btHead ) )];
 			ReadFull( stream, bt );
-			new Crypt.Crypt( "CRYPT_KEY_PLACEHOLDER".ToCharArray() ).DoCrypt( bt, bt.Length, Crypt.Crypt.CR_DECRYPT );
+			new Crypt.Crypt( KEY.ToCharArray() ).DoCrypt( bt, bt.Length, Crypt.Crypt.CR_DECRYPT );
 			return bt;
 		}
 
 		static void Send( NetworkStream stream, byte [] bt, int nFlags )
 		{
-			new Crypt.Crypt( "CRYPT_KEY_PLACEHOLDER".ToCharArray() ).DoCrypt( bt, bt.Length, Crypt.Crypt.CR_ENCRYPT );
+			new Crypt.Crypt( KEY.ToCharArray() ).DoCrypt( bt, bt.Length, Crypt.Crypt.CR_ENCRYPT );
 			byte [] btSend = Frame( bt, nFlags );
 			stream.Write( btSend, 0, btSend.Length );
 		}
