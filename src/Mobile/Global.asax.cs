@@ -13,7 +13,14 @@ namespace Mobile
 	public class Global : System.Web.HttpApplication
 	{
 
-		public static CGlobal m_global;
+		/// <summary>
+		/// The session's own CGlobal.
+		/// </summary>
+		public static CGlobal m_global
+		{
+			get { return (CGlobal)HttpContext.Current.Session["GLOBAL"]; }
+			set { HttpContext.Current.Session["GLOBAL"] = value; }
+		}
 
 		/// <summary>
 		/// Required designer variable.
