@@ -1,4 +1,5 @@
 using System.IO;
+using Wts.MemOp;
 using Xunit;
 
 [Collection( "Site" )]
@@ -63,5 +64,14 @@ public class GoTests
 			phone.Get( "Start.aspx" );
 			Assert.Contains( "<span>2/3/1</span>", phone.Press( "display" ) );
 		}
+	}
+
+	[Fact]
+	public void ReplyInSegmentsIsReadWholeAndOneCutShortIsAReadError()
+	{
+		using ( new FakeApp( 8, false ) )
+			Assert.Contains( ">" + new string( 'x', PackStruct.SZ ) + "<", new Phone().Get( "go.aspx" ) );
+		using ( new FakeApp( 100, true ) )
+			Assert.Contains( "Kunde ej läsa data från 'localhost:2001'.Connection reset by peer", new Phone().Get( "go.aspx" ) );
 	}
 }

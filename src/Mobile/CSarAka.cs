@@ -44,7 +44,7 @@ namespace Wts.Connect
 		public void SetTime() { m_last = System.DateTime.Now ; }
 		public int Diff() 
 			{ TimeSpan ts = new TimeSpan( System.DateTime.Now.Ticks - m_last.Ticks );
-			  return ts.Minutes;
+			  return (int)ts.TotalMinutes;
 			}
 
 	}
@@ -148,16 +148,18 @@ namespace Wts.Connect
 			byte [] btSize;
 			byte [] btRecv = new byte[nBufferSize];
 
-			while ( nTree > totalRead && nBufferSize > 0) 
+			while ( nTree + HEADER_SIZE > totalRead && nBufferSize > 0) 
 			{
 				nRead = stream.Read(btRecv, totalRead, nBufferSize);
+				if ( nRead == 0 )  // Closed before the whole reply came
+					throw new SocketException( 10054 );  // WSAECONNRESET
 				totalRead += nRead;               // Size of all chunks received
 				nBufferSize -= nRead;
 
 				if ( bFirst )
 				{				
 					btSize = new byte[25];
-					PackStruct.MemCopy( btRecv, 1, btSize, 0, HEADER_SIZE);  // Size in 1 +
+					PackStruct.MemCopy( btRecv, 1, btSize, 0, HEADER_SIZE-1);  // Size in 1 to 7
 
 					for ( int i=0;i< btSize.Length;i++ )
 						if ( btSize[i] < '0' || btSize[i] > '9')
@@ -177,6 +179,7 @@ namespace Wts.Connect
 				}
 			}
 
+			Array.Resize( ref btRecv, totalRead );
 			return btRecv;
 		}
 
@@ -248,7 +251,6 @@ namespace Wts.Connect
             
 						fs = System.IO.File.Create(sCompleteFile);
 						fs.Write(btResult, 88 + 260, nFileSize);
-						fs.Close();
 						pSend.nCtrlCurr = (int)WtsResponses.NO_ERROR;
 					}
 					catch (UnauthorizedAccessException ex)
@@ -266,6 +268,11 @@ namespace Wts.Connect
 					{
 						go.LogString( ex3.Message );
 						pSend.nCtrlCurr =(int)WtsResponses.FILE_IO_ERROR;
+					}
+					finally
+					{
+						if ( fs != null )
+							fs.Close();
 					}
 				}
 			}
@@ -321,10 +328,11 @@ namespace Wts.Connect
 			byte[] btRecv  = null;
 			byte[] btSendM = null;
 			int nRecv = 0;
+			TcpClient client = null;
 
 			try
 			{
-				TcpClient client = new TcpClient( m_sServer, m_nPort );
+				client = new TcpClient( m_sServer, m_nPort );
 				errCode++;
 				bool fone = true;
 
@@ -354,7 +362,6 @@ namespace Wts.Connect
 				
 				errCode = 0;
 				m_wtstime.SetTime();
-				client.Close();
 			}
 			catch( SocketException ex )
 			{
@@ -378,6 +385,11 @@ namespace Wts.Connect
 			catch(Exception ex)
 			{
 				MakeErr( -1, ex.Message, m_sServer, m_nPort  );
+			}
+			finally
+			{
+				if ( client != null )
+					client.Close();
 			}
 	
 			if ( errCode == 0 && btRecv != null )
@@ -426,6 +438,7 @@ namespace Wts.Connect
 		{
 			int    errCode = 1;
 			byte[] data;
+			TcpClient client = null;
 
 			try
 			{
@@ -446,7 +459,7 @@ namespace Wts.Connect
 					return null;
 
 				// Skapa själva Socketen.
-				TcpClient client = new TcpClient( server, nService );
+				client = new TcpClient( server, nService );
 
 				// Skicka '6' som är Responsive Mode.
 				strMode = "6";
@@ -466,8 +479,6 @@ namespace Wts.Connect
 				// Läs svaret.
 				int bytes = stream.Read(data, 0, data.Length);
 
-				client.Close();
-
 				// Konventera till sträng med servermeddelande.
 				String strData = CvtAnsiToString.Cvt( RemoveHeader( data, bytes) );
 
@@ -482,6 +493,11 @@ namespace Wts.Connect
 			{
 				MakeErr( errCode, String.Format("{0} (Socketfel:{1})",ex.Message, ex.ErrorCode), server, nPort );
 			}
+			finally
+			{
+				if ( client != null )
+					client.Close();
+			}
 			
 			return null;
 		}
@@ -490,12 +506,13 @@ namespace Wts.Connect
 		{
 			int    errCode = 1;
 			int	   nRetVal = -1;
+			TcpClient client = null;
 
 			try
 			{
 				int dwPort = nPort;
 				
-				TcpClient client = new TcpClient( server, dwPort );
+				client = new TcpClient( server, dwPort );
 
 				NetworkStream stream = client.GetStream();
 
@@ -507,8 +524,6 @@ namespace Wts.Connect
 				errCode++;
 
 				int bytes = stream.Read(data, 0, data.Length);
-
-				client.Close();
 
 				string strData = CvtAnsiToString.Cvt(data);
 
@@ -522,6 +537,15 @@ namespace Wts.Connect
 			catch(SocketException ex)
 			{
 				MakeErr( errCode, String.Format("{0} (Socketfel:{1})",ex.Message, ex.ErrorCode), server, nPort );
+			}
+			catch( FormatException ex )
+			{
+				MakeErr( errCode, ex.Message, server, nPort );
+			}
+			finally
+			{
+				if ( client != null )
+					client.Close();
 			}
 
 			if  ( nRetVal == 0 ) 
