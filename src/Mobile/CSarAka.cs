@@ -84,8 +84,8 @@ namespace Wts.Connect
 
 		private byte [] AddHeader( byte [] btSend )
 		{
-			Crypt.Crypt m_c = new Crypt.Crypt( "CRYPT_KEY_PLACEHOLDER".ToCharArray() );
-			m_c.DoCrypt( btSend, btSend.Length, 0 );  
+			Crypt.Crypt cCrypt = new Crypt.Crypt( "CRYPT_KEY_PLACEHOLDER".ToCharArray() );
+			cCrypt.DoCrypt( btSend, btSend.Length, 0 );  
 
 			byte [] btSendM = new byte[btSend.Length + HEADER_SIZE ];
 			byte [] btHead;
@@ -111,8 +111,8 @@ namespace Wts.Connect
 
 			if ( bEncrypt )
 			{
-				Crypt.Crypt m_c = new Crypt.Crypt( "CRYPT_KEY_PLACEHOLDER".ToCharArray() );
-				m_c.DoCrypt( btRecvM, btRecvM.Length, (long) Crypt.Crypt.CR_DECRYPT );  
+				Crypt.Crypt cCrypt = new Crypt.Crypt( "CRYPT_KEY_PLACEHOLDER".ToCharArray() );
+				cCrypt.DoCrypt( btRecvM, btRecvM.Length, (long) Crypt.Crypt.CR_DECRYPT );  
 			}
 			
 			return btRecvM;
@@ -142,13 +142,13 @@ namespace Wts.Connect
 			int	   nBufferSize = 5000;
 			int    nRead = 0;
 			int    totalRead = 0;
-			int    nTree = 99999;
+			int    nSize = 99999;
 			bool   bFirst = true;
 			string strSize;
 			byte [] btSize;
 			byte [] btRecv = new byte[nBufferSize];
 
-			while ( nTree + HEADER_SIZE > totalRead && nBufferSize > 0) 
+			while ( nSize + HEADER_SIZE > totalRead && nBufferSize > 0) 
 			{
 				nRead = stream.Read(btRecv, totalRead, nBufferSize);
 				if ( nRead == 0 )  // Closed before the whole reply came
@@ -166,7 +166,7 @@ namespace Wts.Connect
 							btSize[i] = 0;
   
 					strSize = CvtAnsiToString.Cvt(btSize);
-					nTree   = System.Convert.ToInt32( strSize );  
+					nSize   = System.Convert.ToInt32( strSize );  
 					bFirst  = false;
 				}
 
@@ -334,7 +334,7 @@ namespace Wts.Connect
 			{
 				client = new TcpClient( m_sServer, m_nPort );
 				errCode++;
-				bool fone = true;
+				bool bBlockCall = true;
 
 				do
 				{
@@ -355,10 +355,10 @@ namespace Wts.Connect
 							btSend = HandleBlockCall( RemoveHeader(  btRecv, nRecv ) );
 						}
 						else
-							fone = false;
+							bBlockCall = false;
 					else
-						fone = false;
-				} while( fone );
+						bBlockCall = false;
+				} while( bBlockCall );
 				
 				errCode = 0;
 				m_wtstime.SetTime();
