@@ -112,7 +112,7 @@ namespace Wts.Connect
 			if ( bEncrypt )
 			{
 				Crypt.Crypt cCrypt = new Crypt.Crypt( "CRYPT_KEY_PLACEHOLDER".ToCharArray() );
-				cCrypt.DoCrypt( btRecvM, btRecvM.Length, (long) Crypt.Crypt.CR_DECRYPT );  
+				cCrypt.DoCrypt( btRecvM, btRecvM.Length, Crypt.Crypt.CR_DECRYPT );  
 			}
 			
 			return btRecvM;
@@ -185,9 +185,9 @@ namespace Wts.Connect
 
 		private string ExtractTargetName( ProtoFld pRes, byte [] btResult )
 		{
-			byte [] btName = new byte[260];
+			byte [] btName = new byte[PackStruct.SZ];
 			PackStruct.MemCopy( btResult, 
-					88, btName, 0, 260 );
+					88, btName, 0, PackStruct.SZ );
 			return CvtAnsiToString.Cvt( btName );
 		}
 
@@ -222,7 +222,7 @@ namespace Wts.Connect
 
 		private byte[] PutFile(ProtoFld pRes, byte[] btResult)
 		{
-			byte[] btSend      = new byte[260+80];
+			byte[] btSend      = new byte[PackStruct.SZ + ProtoFld.SIZE];
 			string sRootDir    = HttpContext.Current.Server.MapPath(null);
 			string sCompleteFile = "";
 
@@ -250,7 +250,7 @@ namespace Wts.Connect
 					{
             
 						fs = System.IO.File.Create(sCompleteFile);
-						fs.Write(btResult, 88 + 260, nFileSize);
+						fs.Write(btResult, 88 + PackStruct.SZ, nFileSize);
 						pSend.nCtrlCurr = (int)WtsResponses.NO_ERROR;
 					}
 					catch (UnauthorizedAccessException ex)
@@ -287,8 +287,8 @@ namespace Wts.Connect
 			PackStruct.MemCopy( CvtAnsiToString.Cvt( sCompleteFile.ToCharArray() ), 
 				0, btCompleteFile, 0, sCompleteFile.Length ); 
 
-			PackStruct.MemCopy( pSendByte, 0, btSend, 0, 80 ); 
-			PackStruct.MemCopy( btCompleteFile, 0, btSend, 80, btCompleteFile.Length ); 
+			PackStruct.MemCopy( pSendByte, 0, btSend, 0, ProtoFld.SIZE ); 
+			PackStruct.MemCopy( btCompleteFile, 0, btSend, ProtoFld.SIZE, btCompleteFile.Length ); 
 
 			go.AddTempFile( sCompleteFile );
 
@@ -307,8 +307,7 @@ namespace Wts.Connect
 			if ( pRes.nOpCode == (int)MessageTypes.MB_DISPLAY )
 			{
 				m_sError = String.Format("{0}/{1}/{2}", pRes.nCtrlCurr, pRes.nCtrlNext, pRes.nCtrlPrev);
-				Exception ex = new Exception( m_sError );
-				throw ex;
+				throw new Exception( m_sError );
 			}
 
 			if ( pRes.nOpCode != (int)MessageTypes.CLIENTBLOCK_SENDVIAHTTP )
@@ -442,9 +441,6 @@ namespace Wts.Connect
 
 			try
 			{
-				// Spara informationen om porten.
-				int dwPort = nPort;
-
 				data  = new byte [10];
 				
 				// Skicka 'supp' för att samla service informationen.
@@ -510,9 +506,7 @@ namespace Wts.Connect
 
 			try
 			{
-				int dwPort = nPort;
-				
-				client = new TcpClient( server, dwPort );
+				client = new TcpClient( server, nPort );
 
 				NetworkStream stream = client.GetStream();
 
