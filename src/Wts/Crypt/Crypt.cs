@@ -29,8 +29,8 @@ namespace Wts.Crypt
 			for ( int i=0;i < key.Length ; i++ )
 				ptr[i] = (byte)key[i];
 
-			DoCrypt(null, (long)key.Length, (long)0);
-			DoCrypt(ptr,  (long)key.Length, (long)0);
+			DoCrypt(null, key.Length, 0);
+			DoCrypt(ptr,  key.Length, 0);
 		}
 
 		// Begränsa till 0-25
@@ -82,12 +82,12 @@ namespace Wts.Crypt
 					if ((lKey & 0x10000000) == 0x10000000)
 						lKey ^= 0x40a001;
 
-					bValue = this.mod95( (int)(lKey %95 ) - (bValue-32) ) + 32;
-					if ((iSalt = ++iSalt) >= 20857)
+					bValue = this.mod95( lKey %95 - (bValue-32) ) + 32;
+					if (++iSalt >= 20857)
 					  iSalt = 0;
 
 					lKey = lKey + lKey + bValue + bptr[upd] + iSalt;
-					lKey += (long)(decrypt == 1 ? bValue : bptr[upd]);
+					lKey += decrypt == 1 ? bValue : bptr[upd];
 				}
 				bptr[upd] = (byte)bValue;
 				upd++;
